@@ -1,0 +1,7 @@
+namespace Evvovik.HardwareInfo
+{
+    public interface IHardwareFingerprint
+    {
+        string Fingerprint { get; }
+    }
+}

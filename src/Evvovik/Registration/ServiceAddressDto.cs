@@ -1,0 +1,7 @@
+namespace Evvovik.Registration
+{
+    public class ServiceAddressDto
+    {
+        public string ServerUrl { get; set; }
+    }
+}
