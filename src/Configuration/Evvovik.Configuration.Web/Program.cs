@@ -68,9 +68,12 @@ namespace Evvovik.Configuration.Web
                 configuration.GetSection("UiPlugins").Get<List<MicroServiceInformation>>() ?? new List<MicroServiceInformation>()));
             services.AddSingleton<ILogsProvider>(new DefaultSerilogFileLogsProvider(loggingDirectory, filenamePrefix));
             services.AddSingleton<IConfigurationWebResourceFileProvider>(sp =>
-                string.IsNullOrEmpty(configuration["ConfigurationWeb:DevelopmentDirectory"]) ?
+            {
+                var developmentDirectory = configuration["ConfigurationWeb:DevelopmentDirectory"];
+                return string.IsNullOrEmpty(developmentDirectory) ?
                     new ConfigurationWebResourceFileProvider() :
-                    new ConfigurationWebDevelopmentResourceFileProvider(sp.GetRequiredService<Microsoft.Extensions.Logging.ILogger>(), configuration["ConfigurationWeb:DevelopmentDirectory"]));
+                    new ConfigurationWebDevelopmentResourceFileProvider(sp.GetRequiredService<Microsoft.Extensions.Logging.ILogger>(), developmentDirectory);
+            });
             services.AddSingleton<IResourceFileProvider>(sp => sp.GetRequiredService<IConfigurationWebResourceFileProvider>());
             services.AddSingleton<MimeTypeLookup>();
             services.AddSingleton(_ => new ServiceRegistrationClientMediator(configuration["Registration:DisplayName"]));

@@ -14,7 +14,7 @@ namespace Evvovik.Security
     /// </summary>
     public class AuthenticationServiceDiscovery
     {
-        public const string AuthenticationServicesPath = "api/v2/Registration/AuthenticationServices";
+        private const string AuthenticationServicesPath = "api/v2/Registration/AuthenticationServices";
 
         private static readonly HttpClient HttpClient = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
