@@ -25,17 +25,19 @@ namespace Evvovik.Configuration.Web.Tests
             var directory = Directory.CreateTempSubdirectory().FullName;
             File.WriteAllText(Path.Combine(directory, "app-20261210.txt"), Record("Error", "older file"));
             File.WriteAllText(Path.Combine(directory, "app-20261211.txt"),
-                Record("Debug", "filtered") + Record("Information", "first line\nsecond line") + Record("Error", "failed", "System.Exception: boom\n   at X\n"));
+                Record("Fatal", "stopped") + Record("Debug", "filtered") + Record("Information", "first line\nsecond line") + Record("Error", "failed", "System.Exception: boom\n   at X\n"));
             var provider = new DefaultSerilogFileLogsProvider(directory, "app-");
 
             var logs = provider.GetLogs(LogLevel.Information);
 
-            Assert.Equal(new[] { "failed", "first line" + Environment.NewLine + "second line" }, logs.Select(l => l.Message));
-            Assert.Equal(new[] { "Error", "Information" }, logs.Select(l => l.Level));
+            Assert.Equal(new[] { "failed", "first line" + Environment.NewLine + "second line", "stopped" }, logs.Select(l => l.Message));
+            Assert.Equal(new[] { "Error", "Information", "Fatal" }, logs.Select(l => l.Level));
             Assert.Equal("System.Exception: boom" + Environment.NewLine + "   at X", logs[0].Exception);
             Assert.Equal("2026-12-11T10:00:00", DateTime.Parse(logs[0].Date).ToUniversalTime().ToString("s"));
             Assert.Equal(new DateTime(2026, 12, 10), provider.GetLogFiles().Single(f => f.FileName == "app-20261210.txt").Date);
             Assert.Throws<InvalidOperationException>(() => provider.GetLogFile("../outside.txt"));
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(directory + "-other").FullName, "app-20261211.txt"), Record("Error", "sibling"));
+            Assert.Throws<InvalidOperationException>(() => provider.GetLogFile("../" + Path.GetFileName(directory) + "-other/app-20261211.txt"));
         }
 
         [Fact]

@@ -41,6 +41,7 @@ namespace Evvovik.Configuration.Web
             var logLevelLookup = new Dictionary<string, LogLevel>(StringComparer.Ordinal);
             for (var i = 0; i < names.Length; i++)
                 logLevelLookup[names[i]] = (LogLevel)values.GetValue(i);
+            logLevelLookup["Fatal"] = LogLevel.Critical; // Serilog writes Critical as "Fatal"
 
             return logLevelLookup;
         }
@@ -220,8 +221,9 @@ namespace Evvovik.Configuration.Web
         {
             if (filename == null) throw new ArgumentNullException(nameof(filename));
 
+            var loggingDirectory = Path.TrimEndingDirectorySeparator(Path.GetFullPath(_loggingDirectory)) + Path.DirectorySeparatorChar;
             var logFilePath = Path.GetFullPath(Path.Combine(_loggingDirectory, filename));
-            if (!logFilePath.StartsWith(_loggingDirectory)) throw new InvalidOperationException("The file path is pointing outside of the logging directory.");
+            if (!logFilePath.StartsWith(loggingDirectory)) throw new InvalidOperationException("The file path is pointing outside of the logging directory.");
 
             return OpenFile(logFilePath);
         }
