@@ -58,17 +58,19 @@ namespace Evvovik.Configuration.Web.Tests
         public void DevelopmentResourceFileProvider_ServesFilesBelowItsDirectoryOnly()
         {
             var parent = Directory.CreateTempSubdirectory().FullName;
-            var directory = Directory.CreateDirectory(Path.Combine(parent, "web", "js")).Parent.FullName;
-            File.WriteAllText(Path.Combine(directory, "js", "app.js"), "// app");
+            var directory = Directory.CreateDirectory(Path.Combine(parent, "web", "js.lib")).Parent.FullName;
+            File.WriteAllText(Path.Combine(directory, "js.lib", "app.js"), "// app");
             File.WriteAllText(Path.Combine(parent, "outside.js"), "// outside");
+            File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(parent, "web-other")).FullName, "outside.js"), "// outside");
             var provider = new ConfigurationWebDevelopmentResourceFileProvider(NullLogger.Instance, directory);
 
-            var file = provider.GetFileByUrl("js/app.js");
+            var file = provider.GetFileByUrl("js.lib/app.js");
 
-            Assert.Equal("js/app.js", file.GetResourcePathAsUrl());
+            Assert.Equal("js.lib/app.js", file.GetResourcePathAsUrl());
             Assert.Equal(file.ResourcePath, provider.RootComponent().ResourcePath);
             using (var stream = provider.GetFileStream(file.ResourcePath)) Assert.NotNull(stream);
             Assert.Null(provider.GetFileByUrl("../outside.js"));
+            Assert.Null(provider.GetFileByUrl("../web-other/outside.js"));
             Assert.Null(provider.GetFileStream(Path.Combine(parent, "outside.js")));
         }
     }

@@ -54,10 +54,10 @@ namespace Evvovik.Configuration.Web
         {
             // http://localhost/css/mystyles.css
             // FROM: "Assembly_Name.wwwroot.css.mystyles.css" TO: "css/mystyles.css"
-            path = path
-                .Substring(rootPath.Length, path.Length - rootPath.Length - fileName.Length)
-                .Replace('.', '/')
-                .Replace("\\", "/");
+            // A file system path (from the development directory) keeps the dots of its directory names
+            path = path.Substring(rootPath.Length, path.Length - rootPath.Length - fileName.Length);
+            if (path.IndexOfAny(new[] { '/', '\\' }) < 0) path = path.Replace('.', '/');
+            path = path.Replace("\\", "/");
 
             if (path.StartsWith("/")) // Remove / from the beginning
                 path = path.Substring(1);

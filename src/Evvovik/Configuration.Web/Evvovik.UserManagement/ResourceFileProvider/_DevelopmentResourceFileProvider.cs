@@ -21,7 +21,7 @@ namespace Evvovik.Configuration.Web
         {
             if (rootPath == null) throw new ArgumentNullException(nameof(rootPath));
 
-            _rootPath = Path.GetFullPath(rootPath);
+            _rootPath = Path.TrimEndingDirectorySeparator(Path.GetFullPath(rootPath)) + Path.DirectorySeparatorChar;
 
             Logger.LogInformation("The resources for root component \"{rootComponentFileName}\" are delivered from {Path}", rootComponentFileName, _rootPath);
         }
