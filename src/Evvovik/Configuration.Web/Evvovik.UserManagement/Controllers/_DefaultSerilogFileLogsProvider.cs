@@ -27,7 +27,7 @@ namespace Evvovik.Configuration.Web
             if (loggingDirectory == null) throw new ArgumentNullException(nameof(loggingDirectory));
             if (filenamePrefix == null) throw new ArgumentNullException(nameof(filenamePrefix));
 
-            _loggingDirectory = loggingDirectory;
+            _loggingDirectory = Path.TrimEndingDirectorySeparator(Path.GetFullPath(loggingDirectory)) + Path.DirectorySeparatorChar;
             _filenamePrefix = filenamePrefix;
 
             _logLevelLookup = GetLogLevelLookup();
@@ -221,9 +221,8 @@ namespace Evvovik.Configuration.Web
         {
             if (filename == null) throw new ArgumentNullException(nameof(filename));
 
-            var loggingDirectory = Path.TrimEndingDirectorySeparator(Path.GetFullPath(_loggingDirectory)) + Path.DirectorySeparatorChar;
             var logFilePath = Path.GetFullPath(Path.Combine(_loggingDirectory, filename));
-            if (!logFilePath.StartsWith(loggingDirectory)) throw new InvalidOperationException("The file path is pointing outside of the logging directory.");
+            if (!logFilePath.StartsWith(_loggingDirectory)) throw new InvalidOperationException("The file path is pointing outside of the logging directory.");
 
             return OpenFile(logFilePath);
         }
