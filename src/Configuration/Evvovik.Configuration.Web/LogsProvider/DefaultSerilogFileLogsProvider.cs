@@ -213,7 +213,7 @@ namespace Evvovik.Configuration.Web
                 provider: CultureInfo.InvariantCulture,
                 style: DateTimeStyles.AssumeLocal,
                 result: out DateTime date)) ?
-                    (DateTime?)date :
+                    date :
                     null;
         }
 

@@ -16,7 +16,7 @@ namespace Evvovik.Configuration.Web
     {
         private readonly string _rootPath;
 
-        public DevelopmentResourceFileProvider(Microsoft.Extensions.Logging.ILogger logger, string rootPath, string rootComponentFileName) :
+        public DevelopmentResourceFileProvider(ILogger logger, string rootPath, string rootComponentFileName) :
             base(logger, rootComponentFileName)
         {
             if (rootPath == null) throw new ArgumentNullException(nameof(rootPath));

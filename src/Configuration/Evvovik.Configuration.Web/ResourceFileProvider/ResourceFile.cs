@@ -25,7 +25,7 @@ namespace Evvovik.Configuration.Web
 
         #endregion
 
-        #region Consructors
+        #region Constructors
 
         /// <exception cref="ArgumentNullException">If rootPath is null.</exception>
         /// <exception cref="ArgumentNullException">If resourcePath is null.</exception>

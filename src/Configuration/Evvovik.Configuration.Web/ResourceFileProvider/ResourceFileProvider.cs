@@ -91,10 +91,10 @@ namespace Evvovik.Configuration.Web
         /// <exception cref="Exception">If resource file does not exist.</exception>
         private EmbeddedResourceFile CreateResourceFile(string resourcePath)
         {
-            var name = _assembly.GetManifestResourceInfo(resourcePath);
-            if (name == null) throw new Exception($"Manifest resource with path \"{resourcePath}\" not found.");
+            var resourceInfo = _assembly.GetManifestResourceInfo(resourcePath);
+            if (resourceInfo == null) throw new Exception($"Manifest resource with path \"{resourcePath}\" not found.");
 
-            var fileName = name.FileName;
+            var fileName = resourceInfo.FileName;
 
             // There are cases where even source map files do not have the name of the bundle as the file name, thus they need additional code
 
@@ -170,7 +170,7 @@ namespace Evvovik.Configuration.Web
         public string GetResourcePath(string url)
         {
             var fullPath = url.Replace('/', '.');
-            return (NormalizeResourcePath(_rootPath + fullPath));
+            return NormalizeResourcePath(_rootPath + fullPath);
         }
 
         #endregion

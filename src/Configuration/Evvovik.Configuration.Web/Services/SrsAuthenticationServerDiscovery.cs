@@ -36,17 +36,17 @@ namespace Evvovik.Configuration.Web.Services
 
         public async Task<List<Uri>> GetUrls(CancellationToken cancellationToken = default(CancellationToken))
         {
-            var stsUrls = await GetStsUrls(cancellationToken);
-            var addresses = (stsUrls.Where(s => s.Running).SelectMany(s => s.Addresses)).ToList();
+            var stsServices = await GetStsServices(cancellationToken);
+            var addresses = stsServices.Where(s => s.Running).SelectMany(s => s.Addresses).ToList();
             if (!addresses.Any())
             {
-                addresses = (from s in stsUrls where s.Registered from a in s.Addresses select a).ToList();
+                addresses = (from s in stsServices where s.Registered from a in s.Addresses select a).ToList();
             }
             _logger.LogInformation("Authentication Server Url: {@ServerUrl}", addresses);
-            return addresses.Select(url => new Uri(new Uri(url.ServerUrl),"ids/")).ToList();
+            return addresses.Select(address => new Uri(new Uri(address.ServerUrl),"ids/")).ToList();
         }
 
-        private async Task<List<RegisteredServiceBaseDto>> GetStsUrls(CancellationToken cancellationToken)
+        private async Task<List<RegisteredServiceBaseDto>> GetStsServices(CancellationToken cancellationToken)
         {
             var servicesBase = await _authenticationServiceDiscovery.GetServicesBaseData(cancellationToken);
 
